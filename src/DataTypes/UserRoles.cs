@@ -96,7 +96,7 @@ namespace ExtendedWorkFlow.DataTypes
 
         /// <summary>
         /// Replaces every role row for the node: all are deleted first, then one row is inserted
-        /// per chosen entry.
+        /// per entry of the Destination list, whatever is selected.
         /// </summary>
         public void Save()
         {
@@ -106,18 +106,14 @@ namespace ExtendedWorkFlow.DataTypes
                 {
                     WorkFlowHelper.RemoveUserRolesFromNode(_Id);
 
-                    if (Source.SelectedItem != null)
-                    {
-                        string[] Values;
+                    string[] Values;
 
-                        foreach (ListItem li in Source.Items)
-                            if (li.Selected)
-                            {
-                                // Example: "12:t" splits into id 12 and type "t". A value without
-                                // ':' would throw on Values[1].
-                                Values = li.Value.Split(":".ToCharArray());
-                                WorkFlowHelper.AddUserRoleToNode(_Id, Convert.ToInt32(Values[0]), Values[1]);
-                            }
+                    foreach (ListItem li in Destination.Items)
+                    {
+                        // Example: "12:t" splits into id 12 and type "t". A value without
+                        // ':' would throw on Values[1].
+                        Values = li.Value.Split(":".ToCharArray());
+                        WorkFlowHelper.AddUserRoleToNode(_Id, Convert.ToInt32(Values[0]), Values[1]);
                     }
                 }
             }

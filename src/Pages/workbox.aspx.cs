@@ -105,6 +105,13 @@ namespace ExtendedWorkFlow.Pages
                 Debug.WriteLine(er.ToString());
             }
         }
+        /// <summary>
+        /// Commands raised inside the state rows. The action links are handled by btnAction_Click
+        /// alone, so a click moves its workflow once and nothing more is done here.
+        /// </summary>
+        public void rptWorkFlowStates_ItemCommand(object source, RepeaterCommandEventArgs e)
+        {
+        }
         public void rptActions_ItemCreated(object sender, RepeaterItemEventArgs e)
         {
             try
