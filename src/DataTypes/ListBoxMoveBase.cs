@@ -48,11 +48,15 @@ namespace ExtendedWorkFlow.DataTypes
             cell2.Width = new Unit("75px");
 
             _Source = new ListBox();
+            // Fixed IDs as for the buttons below: a list box without an ID renders no name under
+            // Mono, so its selection would not post back.
+            _Source.ID = "source";
             _Source.Width = new Unit("300px");
             _Source.Height = new Unit("150px");
             _Source.SelectionMode = ListSelectionMode.Multiple;
 
             _Destination = new ListBox();
+            _Destination.ID = "destination";
             _Destination.Width = new Unit("300px");
             _Destination.Height = new Unit("150px");
             _Destination.SelectionMode = ListSelectionMode.Multiple;
