@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using MySqlConnector;
 using Xunit;
 
@@ -40,6 +41,14 @@ namespace ExtendedWorkFlow.Tests
                     + string.Concat(new[] { "stubs/sql/host.sql", "src/ExtendedWorkFlow.sql", "stubs/sql/example.sql" }.Select(_File => File.ReadAllText(Path.Combine(Root, _File))));
                 new MySqlCommand(_Sql, _Connection).ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// Changes the published content as a test needs it.
+        /// </summary>
+        public static void EditContent(Action<XmlDocument> Change)
+        {
+            umbraco.content.Instance.Update(Change);
         }
 
         public static int Scalar(string Sql)
