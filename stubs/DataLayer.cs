@@ -123,7 +123,7 @@ namespace umbraco.DataLayer
         /// What MariaDB refuses even in MSSQL mode: convert(varchar(N), x) becomes
         /// cast(x as char(N)), and a + that joins a string literal becomes ||.
         /// </summary>
-        public static string Rewrite(string CommandText)
+        private static string Rewrite(string CommandText)
         {
             string _Sql = Regex.Replace(CommandText, @"convert\(\s*varchar\((\d+)\)\s*,\s*([^)]+)\)", "cast($2 as char($1))", RegexOptions.IgnoreCase);
             return Regex.Replace(_Sql, @"\+(?=\s*')", "||");

@@ -31,9 +31,9 @@ namespace ExtendedWorkFlow.Tests
             Assert.Equal(0, _Parameters.Add("KEY", "2"));
             Assert.Equal("2", _Parameters["key"].Value);
             _Parameters.Remove(new KeyValuePair<string, string>("KEY", "1"));
-            Assert.Equal(1, _Parameters.Count);
+            Assert.Single(_Parameters);
             _Parameters.Remove(new KeyValuePair<string, string>("KEY", "2"));
-            Assert.Equal(0, _Parameters.Count);
+            Assert.Empty(_Parameters);
         }
 
         [Theory]
