@@ -16,7 +16,7 @@ namespace umbraco.cms.presentation.Trees
 
         public static XmlTreeNode Create(BaseTree Tree)
         {
-            return new XmlTreeNode { NodeType = Tree.TreeAlias };
+            return new XmlTreeNode();
         }
     }
 
