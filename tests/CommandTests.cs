@@ -36,7 +36,7 @@ namespace ExtendedWorkFlow.Tests
 
         private static int Logged(string Comment)
         {
-            return Example.Scalar("select count(*) from umbracoLog where NodeId = 1201 and logComment = '" + Comment + "'");
+            return Example.Scalar("select count(*) from umbracoLog where NodeId = 1201 and logComment = @comment", umbraco.BusinessLogic.Application.SqlHelper.CreateParameter("@comment", Comment));
         }
 
         [Fact]

@@ -51,9 +51,9 @@ namespace ExtendedWorkFlow.Tests
             umbraco.content.Instance.Update(Change);
         }
 
-        public static int Scalar(string Sql)
+        public static int Scalar(string Sql, params umbraco.DataLayer.IParameter[] Parameters)
         {
-            return umbraco.BusinessLogic.Application.SqlHelper.ExecuteScalar<int>(Sql);
+            return umbraco.BusinessLogic.Application.SqlHelper.ExecuteScalar<int>(Sql, Parameters);
         }
     }
 }
