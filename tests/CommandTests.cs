@@ -34,17 +34,12 @@ namespace ExtendedWorkFlow.Tests
             return WorkFlow.MakeNew(new Document(Example.ABOUT), new Node(Example.GROUP));
         }
 
-        private static int Logged(string Comment)
-        {
-            return Example.Scalar("select count(*) from umbracoLog where NodeId = 1201 and logComment = @comment", umbraco.BusinessLogic.Application.SqlHelper.CreateParameter("@comment", Comment));
-        }
-
         [Fact]
         public void NotificationMailsFromItsParametersAndFailsWithoutThem()
         {
             WorkFlow _WorkFlow = StartWithCommand("ExtendedWorkFlow.Commands.Notification, ExtendedWorkFlow", "subject=Ready&amp;to=a@example.org;b@example.org&amp;from=wf@example.org&amp;body=See%20it");
 
-            Assert.Equal(1, Logged("Command Actioned [Test command] successfully"));
+            Assert.Equal(1, Example.Logged("Command Actioned [Test command] successfully"));
             string _Mail = Directory.GetFiles(Example.MailFolder).Select(File.ReadAllText).Single(_Text => _Text.Contains("Subject: Ready"));
             Assert.Contains("To: a@example.org, b@example.org", _Mail);
             Assert.Contains("From: wf@example.org", _Mail);
@@ -59,7 +54,7 @@ namespace ExtendedWorkFlow.Tests
             new Document(Example.HOME).GenericProperties.Single().Value = "Changed home";
             new Document(Example.ABOUT).GenericProperties.Single().Value = "Changed about";
             WorkFlow _WorkFlow = StartWithCommand("ExtendedWorkFlow.Commands.Publish, ExtendedWorkFlow", "deep=0");
-            Assert.Equal(1, Logged("Command Actioned [Test command] successfully"));
+            Assert.Equal(1, Example.Logged("Command Actioned [Test command] successfully"));
             Assert.Equal("Changed about", new Node(Example.ABOUT).GetProperty("bodyText").Value);
 
             WorkFlow _Home = WorkFlow.MakeNew(new Document(Example.HOME), new Node(Example.GROUP));
@@ -73,7 +68,7 @@ namespace ExtendedWorkFlow.Tests
         {
             StartWithCommand("ExtendedWorkFlow.Commands.Email, ExtendedWorkFlow", "");
 
-            Assert.Equal(1, Logged("Command Actioned [Test command] but failed"));
+            Assert.Equal(1, Example.Logged("Command Actioned [Test command] but failed"));
         }
 
         [Fact]
@@ -81,8 +76,8 @@ namespace ExtendedWorkFlow.Tests
         {
             StartWithCommand("ExtendedWorkFlow.Commands.Missing, ExtendedWorkFlow", "");
 
-            Assert.Equal(1, Logged("Command failed to load assembly [Test command]"));
-            Assert.Equal(1, Logged("Command Actioned [Notify reviewers] successfully"));
+            Assert.Equal(1, Example.Logged("Command failed to load assembly [Test command]"));
+            Assert.Equal(1, Example.Logged("Command Actioned [Notify reviewers] successfully"));
         }
     }
 }

@@ -55,5 +55,13 @@ namespace ExtendedWorkFlow.Tests
         {
             return umbraco.BusinessLogic.Application.SqlHelper.ExecuteScalar<int>(Sql, Parameters);
         }
+
+        /// <summary>
+        /// How many times the audit trail of the page About us holds Comment.
+        /// </summary>
+        public static int Logged(string Comment)
+        {
+            return Scalar("select count(*) from umbracoLog where NodeId = 1201 and logComment = @comment", umbraco.BusinessLogic.Application.SqlHelper.CreateParameter("@comment", Comment));
+        }
     }
 }

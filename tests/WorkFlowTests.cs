@@ -31,7 +31,7 @@ namespace ExtendedWorkFlow.Tests
             Assert.Equal(Example.GROUP, _WorkFlow.Group.Id);
             Assert.Equal(Example.REVIEW, _WorkFlow.State.Id);
             Assert.Contains("Subject: Page to review", File.ReadAllText(Directory.GetFiles(Example.MailFolder).Single()));
-            Assert.Equal(1, Example.Scalar("select count(*) from umbracoLog where NodeId = 1201 and logComment = 'ExtendedWorkFlow started [Page approval]'"));
+            Assert.Equal(1, Example.Logged("ExtendedWorkFlow started [Page approval]"));
         }
 
         [Fact]
@@ -46,7 +46,7 @@ namespace ExtendedWorkFlow.Tests
             SendToPublish(Example.ABOUT);
 
             Assert.Equal(Example.APPROVAL, SendToPublish(Example.ABOUT).State.Id);
-            Assert.Equal(1, Example.Scalar("select count(*) from umbracoLog where logComment = 'Command Actioned [Notify approvers] successfully'"));
+            Assert.Equal(1, Example.Logged("Command Actioned [Notify approvers] successfully"));
             Action.RunActionHandlers(new Document(Example.ABOUT), ActionUpdate.Instance);
             Assert.Equal(Example.REVIEW, WorkFlow.GetWorkFlows(Example.ABOUT).Single().State.Id);
         }
