@@ -10,7 +10,7 @@ site=$run/site
 for pid in "$run"/*.pid; do
     [ -f "$pid" ] && kill "$(cat "$pid")" 2>/dev/null || true
 done
-rm -f "$run"/mail.pid "$run"/fastcgi.pid "$run"/nginx.pid "$run"/db.pid
+rm -f "$run"/*.pid
 [ "$1" = stop ] && exit 0
 while pgrep -f "mariadbd.*$run" >/dev/null; do sleep 0.2; done
 
