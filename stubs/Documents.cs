@@ -156,7 +156,7 @@ namespace umbraco.cms.businesslogic.web
                     while (_Reader.Read())
                     {
                         PropertyType _Type = new PropertyType { Id = _Reader.GetInt("id"), Alias = _Reader.GetString("alias"), Name = _Reader.GetString("name"), Editor = _Reader.GetString("editor") };
-                        _Properties.Add(new Property(Id, Version, _Type, _Reader.GetString("value") ?? string.Empty));
+                        _Properties.Add(new Property(Id, Version, _Type, _Reader.GetString("value")));
                     }
                 return _Properties.ToArray();
             }
