@@ -354,11 +354,10 @@ namespace ExtendedWorkFlow
             //1. Generate MD5
             byte[] _MD5Bytes = null;
             MD5CryptoServiceProvider _MD5Hash = new MD5CryptoServiceProvider();
-            byte[] _Bytes = ASCIIEncoding.ASCII.GetBytes(_Value);
+            byte[] _Bytes = Encoding.UTF8.GetBytes(_Value);
             _MD5Bytes = _MD5Hash.ComputeHash(_Bytes);
-            // The hash bytes are decoded as ASCII rather than hex, so any byte above 127 becomes
-            // '?'. Non-ASCII input characters are likewise encoded as '?' before hashing.
-            return ASCIIEncoding.ASCII.GetString(_MD5Bytes);
+            // The hash bytes are written as lower-case hex, two digits a byte.
+            return BitConverter.ToString(_MD5Bytes).Replace("-", "").ToLower();
         }
         /// <summary>
         /// Returns true if Value can be interpreted as a systemized date format so that it can be parsed to a DateTime object
@@ -508,11 +507,11 @@ namespace ExtendedWorkFlow
         {
             // Inclusive extracts the VAT already contained in a gross amount: 117.50 at 0.175 ->
             // 117.50 - 100.00 = 17.50. Exclusive returns the VAT to add: 100 * 0.175 = 17.50. An
-            // inclusive rate of 0 returns the whole Value.
+            // inclusive rate of 0 holds no VAT.
             if (Inclusive && VATRate != 0)
                 return ToMoney(Value - (Value / (1.0 + VATRate)));
             else if (Inclusive && VATRate == 0)
-                return ToMoney(Value);
+                return ToMoney(0);
             else
                 return ToMoney(Value * VATRate);
         }

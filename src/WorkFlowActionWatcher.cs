@@ -42,10 +42,10 @@ namespace ExtendedWorkFlow
                 // most cases will just have 2- 3 groups
                 foreach (Node WorkFlowGroup in WorkFlowGroups.Children)
                 {
-                    // The match is a substring test on the comma-separated Id list, so Id 12 also
-                    // matches a stored "112,5"; a group without the property is skipped.
+                    // The Id must be one entry of the comma-separated Id list; a group without the
+                    // property is skipped.
                     if (WorkFlowGroup.GetProperty("documentTypes") != null)
-                        if (WorkFlowGroup.GetProperty("documentTypes").Value.Contains(RootDocumentType.Id.ToString()))
+                        if (WorkFlowGroup.GetProperty("documentTypes").Value.Split(',').Contains(RootDocumentType.Id.ToString()))
                         {
                             // we have a winner create a new workflow item
                             WorkFlow Process = WorkFlow.MakeNew(Document, WorkFlowGroup);

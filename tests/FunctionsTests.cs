@@ -58,6 +58,19 @@ namespace ExtendedWorkFlow.Tests
         }
 
         [Fact]
+        public void ToMD5GivesTheDigestInHex()
+        {
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Functions.ToMD5("abc"));
+        }
+
+        [Fact]
+        public void CalculateVATFindsTheVATInAGrossAmountAndNoneAtARateOfZero()
+        {
+            Assert.Equal(17.5, Functions.CalculateVAT(117.5, 0.175, true));
+            Assert.Equal(0, Functions.CalculateVAT(117.5, 0, true));
+        }
+
+        [Fact]
         public void GetNodeFromPathFindsNodesByNameUnderTheRoot()
         {
             Example.Reset();

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml;
 using umbraco.NodeFactory;
 using Xunit;
 
@@ -49,6 +50,9 @@ namespace ExtendedWorkFlow.Tests
             Assert.Contains("openModalWindow(&#39;/umbraco/WorkFlow/differences.aspx?id=1201&#39;", _WorkBox);
             Assert.Matches("title=\"Pass the page on for approval\" onclick=\"javascript: return confirm\\(&#39;Action this WorkFlow \\[Send for approval\\]\\?&#39;\\);\"", _WorkBox);
             Assert.DoesNotContain("About us", _Admin.Get(WORKBOX));
+
+            Example.EditContent(_Xml => ((XmlElement)_Xml.SelectSingleNode("//*[@id='1111']")).SetAttribute("nodeName", "Bob's"));
+            Assert.Contains("confirm(&#39;Action this WorkFlow [Bob\\u0027s]?&#39;);", _Bob.Get(WORKBOX));
         }
 
         [Fact]
@@ -85,6 +89,10 @@ namespace ExtendedWorkFlow.Tests
             _Alice.Post(Edit(Example.HOME), _Alice.Get(Edit(Example.HOME)), "ctl00$body$prop_bodyText", "Welcome back", "ctl00$body$btnSave", "Save");
 
             Assert.Matches("<td>Body text</td>\\s*<td>Welcome</td>\\s*<td>Welcome back</td>", _Bob.Get("WorkFlow/differences.aspx?id=1200"));
+
+            // A property with no value set shows an empty saved value.
+            Example.Scalar("update cmsPropertyData set value = null where contentNodeId = 1201");
+            Assert.Matches("<td>Body text</td>\\s*<td>About us</td>\\s*<td></td>", _Bob.Get("WorkFlow/differences.aspx?id=1201"));
         }
 
         [Fact]

@@ -38,6 +38,10 @@ namespace ExtendedWorkFlow.Tests
         public void SendToPublishStartsNothingForATypeNoGroupNames()
         {
             Assert.Null(SendToPublish(Example.REVIEW));
+
+            // Type 1000 is no entry of "11000".
+            Example.EditContent(_Xml => _Xml.SelectSingleNode("//documentTypes").InnerText = "11000");
+            Assert.Null(SendToPublish(Example.ABOUT));
         }
 
         [Fact]
@@ -74,7 +78,11 @@ namespace ExtendedWorkFlow.Tests
                 _Groups.SetAttribute("nodeName", "WorkFlow");
                 _Groups.InnerXml = _WorkFlowGroups.InnerXml;
                 _Xml.DocumentElement.ReplaceChild(_Groups, _WorkFlowGroups);
+                _Xml.SelectSingleNode("//documentTypes").InnerText = "11000";
             });
+            Assert.Null(SendToPublish(Example.ABOUT));
+
+            Example.EditContent(_Xml => _Xml.SelectSingleNode("//documentTypes").InnerText = "11000,1000");
 
             // The newer handler then moves the open workflow on to toPublishState.
             Assert.Equal(Example.GROUP, SendToPublish(Example.ABOUT).Group.Id);

@@ -22,9 +22,9 @@ namespace ExtendedWorkFlow.Commands
                 
                 using (MailMessage _MailMessage = new MailMessage())
                 {
-                    // Throws only when all three are empty. The exception is caught below and
+                    // Throws when any of the three is empty. The exception is caught below and
                     // turns into a false result.
-                    if (_ParamCollection["subject"].Value == string.Empty && _ParamCollection["to"].Value == string.Empty && _ParamCollection["from"].Value == string.Empty)
+                    if (_ParamCollection["subject"].Value == string.Empty || _ParamCollection["to"].Value == string.Empty || _ParamCollection["from"].Value == string.Empty)
                         throw new System.MissingFieldException("You must specify subject, to and from parameters");
 
                     _MailMessage.From = new MailAddress(_ParamCollection["from"].Value);
@@ -43,8 +43,8 @@ namespace ExtendedWorkFlow.Commands
                     _MailMessage.Body = _MessageBody;
 
                     //Currently uses the web.config to retrieve smtp information
-                    SmtpClient smtpClient = new SmtpClient();
-                    smtpClient.Send(_MailMessage);
+                    using (SmtpClient smtpClient = new SmtpClient())
+                        smtpClient.Send(_MailMessage);
 
                     // True means Send returned without an exception, not that the mail was
                     // delivered.

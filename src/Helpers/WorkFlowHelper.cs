@@ -160,9 +160,9 @@ namespace ExtendedWorkFlow.Helpers
 
             // A workflow is listed when it is open (status 0) and the user may act on its current
             // state, either by name or by user type. Its newest document version gives the name.
-            // If both a user row and a type row match, the workflow appears twice.
+            // distinct lists it once when both a user row and a type row match.
             string strSql = @"
-            select
+            select distinct
                 cmsWorkFlow.id,
                 cmsWorkFlow.documentid,
                 cmsWorkFlow.groupid,

@@ -31,7 +31,7 @@ namespace ExtendedWorkFlow.Pages
             foreach (Property _Property in _Document.GenericProperties)
             {
                 // A property absent from the published node is shown as an empty published value.
-                _PropertyDifferenceCollection.Add(new PropertyDifference(_Property, _Node.Properties[_Property.PropertyType.Alias] != null ? _Node.Properties[_Property.PropertyType.Alias].Value.ToString() : string.Empty, _Property.Value.ToString()));
+                _PropertyDifferenceCollection.Add(new PropertyDifference(_Property, _Node.Properties[_Property.PropertyType.Alias] != null ? _Node.Properties[_Property.PropertyType.Alias].Value.ToString() : string.Empty, Convert.ToString(_Property.Value)));
             }
 
             rptProperties.DataSource = _PropertyDifferenceCollection;

@@ -120,10 +120,9 @@ namespace ExtendedWorkFlow.Pages
                 {
                     LinkButton btn = e.Item.FindControl("lnkAction") as LinkButton;
                     umbraco.NodeFactory.Node currRow = e.Item.DataItem as umbraco.NodeFactory.Node;
-                    // The node name is placed inside a single-quoted script string without
-                    // escaping, so an apostrophe in the name ends the string.
+                    // The node name is escaped for the single-quoted script string it is placed in.
                     if (btn != null && currRow != null)
-                                btn.Attributes.Add("onclick", "javascript: return confirm('Action this WorkFlow [" + currRow.Name + "]?');");
+                                btn.Attributes.Add("onclick", "javascript: return confirm('Action this WorkFlow [" + System.Web.HttpUtility.JavaScriptStringEncode(currRow.Name) + "]?');");
                 }
             }
             catch (Exception er)

@@ -94,7 +94,7 @@ namespace ExtendedWorkFlow.Watcher
                 string documentTypes = Group.GetProperty("documentTypes").Value;
                 do
                 {
-                    if (documentTypes.Contains(docType.Id.ToString()))
+                    if (Array.IndexOf(documentTypes.Split(','), docType.Id.ToString()) >= 0)
                         return true;
                     // A MasterContentType of 0 ends the climb up the inheritance chain.
                     if (docType.MasterContentType == 0)
