@@ -48,7 +48,7 @@ namespace ExtendedWorkFlow
                         if (WorkFlowGroup.GetProperty("documentTypes").Value.Split(',').Contains(RootDocumentType.Id.ToString()))
                         {
                             // we have a winner create a new workflow item
-                            WorkFlow Process = WorkFlow.MakeNew(Document, WorkFlowGroup);
+                            WorkFlow.MakeNew(Document, WorkFlowGroup);
                         }
                 }
             }
@@ -59,7 +59,7 @@ namespace ExtendedWorkFlow
         private DocumentType GetDocumentRootDocumentType(Document Document)
         {
             // get the node type
-            DocumentType Result = new DocumentType(((Content)Document).ContentType.Id);
+            DocumentType Result = new DocumentType(Document.ContentType.Id);
 
             // Walks up the master chain until a type has no master (0); only such root types are
             // offered in the admin picker, so matching must use the root.

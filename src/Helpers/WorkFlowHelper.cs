@@ -50,12 +50,8 @@ namespace ExtendedWorkFlow.Helpers
 
         private static bool ImplementsInterfaceIExtendedWorkFlowCommand(Type Type)
         {
-            Type t;
-
-            foreach (Type i in Type.GetInterfaces())
+            foreach (Type t in Type.GetInterfaces())
             {
-                t = i;
-
                 // Also true for interfaces that derive from IExtendedWorkFlowCommand.
                 if (typeof(Commands.IExtendedWorkFlowCommand).IsAssignableFrom(t))
                     return true;

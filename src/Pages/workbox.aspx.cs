@@ -140,8 +140,7 @@ namespace ExtendedWorkFlow.Pages
         {
             try
             {
-                Repeater rpt = sender as Repeater;
-                RepeaterItem Row = rpt.Parent as RepeaterItem;
+                RepeaterItem Row = sender.Parent as RepeaterItem;
                 // Expects the parent item's DataItem to be a DataRow, as GetDocuments returns; a
                 // DataRowView item throws, which is caught.
                 return Convert.ToInt32(((DataRow)Row.DataItem)["id"]);
@@ -252,8 +251,8 @@ namespace ExtendedWorkFlow.Pages
             LinkButton lnk = source as LinkButton;
             // The workflow id comes from CommandName and the action id from CommandArgument;
             // non-numeric text throws here before any check.
-            int WorkFlowId = Convert.ToInt32(lnk.CommandName.ToString());
-            int ActionId = Convert.ToInt32(lnk.CommandArgument.ToString());
+            int WorkFlowId = Convert.ToInt32(lnk.CommandName);
+            int ActionId = Convert.ToInt32(lnk.CommandArgument);
             // An id of 0 skips the transition, but the workbox is still rebound below.
             if (WorkFlowId != 0 && ActionId!=0)
             {

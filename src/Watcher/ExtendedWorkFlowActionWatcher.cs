@@ -29,15 +29,12 @@ namespace ExtendedWorkFlow.Watcher
         bool IActionHandler.Execute(Document Document, IAction Action)
         {
             WorkFlow[] wfs;
-            WorkFlow wf;
 
             if (Action == ActionToPublish.Instance)
             {
                 wfs = WorkFlow.GetWorkFlows(Document.Id);
-                foreach (WorkFlow acwf in wfs)
+                foreach (WorkFlow wf in wfs)
                 {
-                    wf = acwf;
-
                     // Documents with a workflow move it to the group's ToPublishState. Groups
                     // without one are left as they are.
                     if (wf.Group.ToPublishState != null)
@@ -56,7 +53,7 @@ namespace ExtendedWorkFlow.Watcher
                                 {
                                     // A new workflow is made for every matching group, so one
                                     // document can get several.
-                                    wf = WorkFlow.MakeNew(Document, nWorkFlowGroup);
+                                    WorkFlow.MakeNew(Document, nWorkFlowGroup);
                                 }
                     }
                 }
@@ -65,10 +62,8 @@ namespace ExtendedWorkFlow.Watcher
             else if (Action == ActionUpdate.Instance)
             {
                 wfs = WorkFlow.GetWorkFlows(Document.Id);
-                foreach (WorkFlow acwf in wfs)
+                foreach (WorkFlow wf in wfs)
                 {
-                    wf = acwf;
-
                     if (wf.Group.SaveState != null)
                         wf.NextState(wf.Group.SaveState, false);
                 }
