@@ -107,20 +107,20 @@ namespace ExtendedWorkFlow
         /// <returns>bool - true if valid Luhn number, otherwise false</returns>
         public static bool Luhn(string number)
         {
-            // best[d] adjusts a digit to its doubled-and-summed value: for d = 7, doubling gives
+            // deltas[d] adjusts a digit to its doubled-and-summed value: for d = 7, doubling gives
             // 14 -> 1+4 = 5, and 7 + (-2) = 5.
-            int[] best = { 0, 1, 2, 3, 4, -4, -3, -2, -1, 0 };
+            int[] deltas = { 0, 1, 2, 3, 4, -4, -3, -2, -1, 0 };
             int result = 0;
-            char[] reverseDigits = number.ToCharArray();
-            for (int i = reverseDigits.Length - 1; i > -1; i--)
+            char[] digits = number.ToCharArray();
+            for (int i = digits.Length - 1; i > -1; i--)
             {
-                int digit = reverseDigits[i] - 48;
+                int digit = digits[i] - 48;
                 result += digit;
                 // i - Length is even for the second, fourth and later digits counted from the
                 // right, which are the ones Luhn doubles. A non-digit character gives an index
-                // outside best and throws.
-                if ((i - reverseDigits.Length) % 2 == 0)
-                    result += best[digit];
+                // outside deltas and throws.
+                if ((i - digits.Length) % 2 == 0)
+                    result += deltas[digit];
             }
             return result % 10 == 0;
         }

@@ -35,7 +35,7 @@ namespace ExtendedWorkFlow.DataTypes
             // place before rendering.
             _ExtendedWorkFlowGroupDocumentTypes.Init += new EventHandler(ExtendedWorkFlowGroupDocumentTypes_Initalised);
             // On save, the control's selection is written back as the stored value.
-            DataEditorControl.OnSave += new AbstractDataEditorControl.SaveEventHandler(ContentTreeview_Saving);
+            DataEditorControl.OnSave += new AbstractDataEditorControl.SaveEventHandler(ExtendedWorkFlowGroupDocumentTypes_Saving);
         }
 
         void ExtendedWorkFlowGroupDocumentTypes_Initalised(object sender, EventArgs e)
@@ -44,7 +44,7 @@ namespace ExtendedWorkFlow.DataTypes
                 _ExtendedWorkFlowGroupDocumentTypes.Selected = Data.Value.ToString();
         }
 
-        void ContentTreeview_Saving(EventArgs e)
+        void ExtendedWorkFlowGroupDocumentTypes_Saving(EventArgs e)
         {
             Data.Value = _ExtendedWorkFlowGroupDocumentTypes.Selected;
         }

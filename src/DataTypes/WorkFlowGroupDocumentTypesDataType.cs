@@ -20,7 +20,7 @@ namespace ExtendedWorkFlow.DataTypes
             _WorkFlowGroupDocumentTypes.Init += new EventHandler(WorkFlowGroupDocumentTypes_Initalised);
 
             //And attach to the save event, neccessary as we cannot inherit from UserControl or the DataEditorControl cannot attach to save event
-            base.DataEditorControl.OnSave += new umbraco.cms.businesslogic.datatype.AbstractDataEditorControl.SaveEventHandler(this.ContentTreeview_Saving);
+            base.DataEditorControl.OnSave += new umbraco.cms.businesslogic.datatype.AbstractDataEditorControl.SaveEventHandler(this.WorkFlowGroupDocumentTypes_Saving);
 		}
 
         private void WorkFlowGroupDocumentTypes_Initalised(object sender, EventArgs e)
@@ -29,7 +29,7 @@ namespace ExtendedWorkFlow.DataTypes
                 _WorkFlowGroupDocumentTypes.Selected = base.Data.Value.ToString();
         }
 
-        private void ContentTreeview_Saving(EventArgs e)
+        private void WorkFlowGroupDocumentTypes_Saving(EventArgs e)
         {
             // Saves the whole destination list, so removals made in the editor are persisted.
             base.Data.Value = _WorkFlowGroupDocumentTypes.Selected;

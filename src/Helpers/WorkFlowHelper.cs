@@ -29,8 +29,8 @@ namespace ExtendedWorkFlow.Helpers
                     Assembly Asm = Assembly.Load(sType[1].Trim());
                     if (Asm != null)
                     {
-                        Type[] tProperties = Asm.GetTypes();
-                        foreach (Type t in tProperties)
+                        Type[] tTypes = Asm.GetTypes();
+                        foreach (Type t in tTypes)
                             if ((t.FullName == sType[0]) && ImplementsInterfaceIExtendedWorkFlowCommand(t))
                             {
                                 object o = Activator.CreateInstance(t);
